@@ -1,0 +1,11 @@
+public enum FacilityType
+{
+    Hamburger,
+    Chicken,
+    Scales,
+    Mirror,
+    Taxi,
+    Sofa,
+    Academy,
+    Portal
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class FeverElement : MonoBehaviour
+{
+    public Image icon;
+    public Text title;
+    public Image progress;
+}

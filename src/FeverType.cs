@@ -1,0 +1,11 @@
+public enum FeverType
+{
+    TapParty,
+    ChickenBuffet,
+    HeavenlyTaste,
+    DownContract,
+    CaramelFarming,
+    MachineTap,
+    HeavyMachineTap,
+    CarpetBomb
+}

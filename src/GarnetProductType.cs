@@ -1,0 +1,5 @@
+public enum GarnetProductType
+{
+    MachineTapSampler,
+    HeavyMachineTapSampler
+}

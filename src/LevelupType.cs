@@ -1,0 +1,6 @@
+public enum LevelupType
+{
+    One,
+    Ten,
+    Hundred
+}

@@ -1,0 +1,8 @@
+public enum MainViewSubPanelType
+{
+    FatirusPanel,
+    FacilityPanel,
+    ResearchPanel,
+    ConquerPanel,
+    StorePanel
+}

@@ -1,0 +1,22 @@
+public enum ResearchType
+{
+    FeverRequiredTap,
+    TapPartyDuration,
+    ChickenBuffetDuration,
+    DownContractDuration,
+    TapPartyEfficiency,
+    ChickenBuffetEfficiency,
+    HeavenlyTasteEffency,
+    DownContractEfficiency,
+    CaramelFarmingEfficiency,
+    MachineTapEfficiency,
+    HeavyMachineTapEfficiency,
+    HamburgerEfficiency,
+    ChickenEfficiency,
+    ScalesEfficiency,
+    MirrorEfficiency,
+    TaxiEfficiency,
+    SofaEfficiency,
+    AcademyEfficiency,
+    PortalEfficiency
+}

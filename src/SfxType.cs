@@ -1,0 +1,11 @@
+public enum SfxType
+{
+    Tap,
+    Button,
+    Tab,
+    FeverStart,
+    FeverShow,
+    Popup,
+    Alert,
+    Rebirth
+}
