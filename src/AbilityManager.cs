@@ -24,10 +24,10 @@ public class AbilityManager : MonoBehaviour
             AbilityType.VirusDuty,
             "바이러스의 의무",
             openCondition: 1,
-            cost: 1.13,
-            cost10: 1,
-            cost100: 17.3913,
-            basic: false,
+            costExponential: 1.13,
+            baseEffect: 1,
+            baseCost: 17.3913,
+            isPercentage: false,
             descFormat: "바이러스를 탭하여 칼로리를 생산한다.\n탭 당 칼로리 획득량: {0}\n\n10레벨마다 2배 증가, 100레벨마다 4배 증가, 200레벨마다 4배 증가",
             flavor: "탭, 탭, 탭, 탭, 탭, 탭, 탭," + " " + "탭, 탭, 탭, 탭, 탭, 탭, 지금 이게 쉬워 보여?"
             ));

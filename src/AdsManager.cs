@@ -42,8 +42,8 @@ public class AdsManager : MonoBehaviour
 
     public void Open(AdsType type, Action<ShowResult> Done)
     {
-        // Any type other than Normal uses the rewarded placement.
-        string videoId = type == AdsType.Normal ? normalVideoId : rewardedVideoId;
+        // Any type other than NormalVideo uses the rewarded placement.
+        string videoId = type == AdsType.NormalVideo ? normalVideoId : rewardedVideoId;
 
         if (Advertisement.IsReady(videoId))
         {

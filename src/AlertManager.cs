@@ -14,9 +14,9 @@ public class AlertManager : MonoBehaviour
 		instance = this;
 	}
 
-	public void Popup(string title, string description, Sprite sprite = null, UnityAction OnConfirm = null, UnityAction OnCancel = null, bool selectable = false)
+	public void Popup(string title, string message, Sprite sprite = null, UnityAction OnYes = null, UnityAction OnCancel = null, bool selectable = false)
 	{
-		Instantiate(popupAlertPrefab, alwaysOnTopCanvas).Open(title, description, sprite, OnConfirm, OnCancel, selectable);
+		Instantiate(popupAlertPrefab, alwaysOnTopCanvas).Open(title, message, sprite, OnYes, OnCancel, selectable);
 	}
 
 	public void Message(string message)

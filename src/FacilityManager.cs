@@ -191,7 +191,7 @@ public class FacilityManager : MonoBehaviour
         double abilityBuff = ((AbilityManager.instance.abilities[AbilityType.CarbonNanoBurger].effect * 0.01) + 1) * ((AbilityManager.instance.abilities[AbilityType.PraraChicken].effect * 0.01) + 1);
         Dictionary<ResearchType, Research> researches = ResearchManager.instance.researches;
         facilities[FacilityType.Hamburger].UpdateEffectBuff(abilityBuff * (researches[ResearchType.HamburgerEfficiency].effect + 1));
-        facilities[FacilityType.Chicken].UpdateEffectBuff(abilityBuff * (researches[ResearchType.ChickenBuffetEfficiency].effect + 1));
+        facilities[FacilityType.Chicken].UpdateEffectBuff(abilityBuff * (researches[ResearchType.ChickenEfficiency].effect + 1));
         facilities[FacilityType.Scales].UpdateEffectBuff(abilityBuff * (researches[ResearchType.ScalesEfficiency].effect + 1));
         facilities[FacilityType.Mirror].UpdateEffectBuff(abilityBuff * (researches[ResearchType.MirrorEfficiency].effect + 1));
         facilities[FacilityType.Taxi].UpdateEffectBuff(abilityBuff * (researches[ResearchType.TaxiEfficiency].effect + 1));

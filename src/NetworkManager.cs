@@ -12,6 +12,7 @@ public class NetworkManager : MonoBehaviour
     private string uuid;
     private bool onAuthProcess;
 
+    [SerializeField]
     private string serverUrl = "https://www.gameserver.example:6217";
     private string apiUrl = "/fatmaker/v1/";
 

@@ -17,9 +17,9 @@ public class VirusMaker
     /// </summary>
     /// <param name="d">값</param>
     /// <param name="showUnitlessDecimal">단위가 없는 숫자에서 소수점을 표시할지 여부</param>
-    /// <param name="showUnitDecimal">단위가 있는 숫자에서 소수점을 표시할지 여부</param>
+    /// <param name="beautify">단위가 있는 숫자에서 소수점을 표시할지 여부</param>
     /// <returns></returns>
-    public static string Format(double d, bool showUnitlessDecimal = false, bool showUnitDecimal = true)
+    public static string Format(double d, bool showUnitlessDecimal = false, bool beautify = true)
     {
         int i1 = -1;
         int i2 = 0;
@@ -42,7 +42,7 @@ public class VirusMaker
         i2 = i1 / 26 - 1;
         i1 %= 26;
 
-        return string.Format(showUnitDecimal == true ? "{0:0.###}{1}{2}" : "{0:0}{1}{2}", d, i2 < 0 ? string.Empty : string.Empty + Convert.ToChar(97 + i2), Convert.ToChar(97 + i1));
+        return string.Format(beautify == true ? "{0:0.###}{1}{2}" : "{0:0}{1}{2}", d, i2 < 0 ? string.Empty : string.Empty + Convert.ToChar(97 + i2), Convert.ToChar(97 + i1));
     }
 
     /// <summary>

@@ -1,0 +1,104 @@
+// Stand-in for Unity's networking module: UnityWebRequest over HttpClient, asynchronous, with Unity's error texts.
+using System;
+using System.Collections.Generic;
+using System.Net.Http;
+using System.Threading;
+using System.Threading.Tasks;
+
+namespace UnityEngine.Networking
+{
+    public class DownloadHandler
+    {
+        public byte[] data { get; internal set; }
+        public string text { get { return data == null ? null : System.Text.Encoding.UTF8.GetString(data); } }
+    }
+
+    public class DownloadHandlerBuffer : DownloadHandler { }
+
+    public class UploadHandler
+    {
+        public byte[] data { get; protected set; }
+    }
+
+    public class UploadHandlerRaw : UploadHandler
+    {
+        public UploadHandlerRaw(byte[] data) { this.data = data; }
+    }
+
+    public class UnityWebRequestAsyncOperation : AsyncOperation
+    {
+        public UnityWebRequest webRequest { get; internal set; }
+    }
+
+    public class UnityWebRequest : IDisposable
+    {
+        static readonly HttpClient client = new HttpClient { Timeout = Timeout.InfiniteTimeSpan };
+        internal static int inFlight;
+        readonly Dictionary<string, string> headers = new Dictionary<string, string>();
+
+        public UnityWebRequest(string url, string method) { this.url = url; this.method = method; }
+
+        public string url { get; set; }
+        public string method { get; set; }
+        public int timeout { get; set; }
+        public DownloadHandler downloadHandler { get; set; }
+        public UploadHandler uploadHandler { get; set; }
+        public string error { get; private set; }
+        public long responseCode { get; private set; }
+        public bool isDone { get; private set; }
+
+        public void SetRequestHeader(string name, string value) { headers[name] = value; }
+
+        public UnityWebRequestAsyncOperation SendWebRequest()
+        {
+            var operation = new UnityWebRequestAsyncOperation { webRequest = this };
+            Interlocked.Increment(ref inFlight);
+            Task.Run(async () =>
+            {
+                await Send();
+                isDone = true;
+                operation.done = true;
+                Interlocked.Decrement(ref inFlight);
+            });
+            return operation;
+        }
+
+        async Task Send()
+        {
+            using (var cancel = new CancellationTokenSource())
+            {
+                if (timeout > 0) cancel.CancelAfter(TimeSpan.FromSeconds(timeout));
+                try
+                {
+                    var message = new HttpRequestMessage(new HttpMethod(method), url);
+                    if (uploadHandler != null) message.Content = new ByteArrayContent(uploadHandler.data);
+                    foreach (var header in headers)
+                    {
+                        if (header.Key.Equals("Content-Type", StringComparison.OrdinalIgnoreCase))
+                        {
+                            if (message.Content != null) message.Content.Headers.TryAddWithoutValidation(header.Key, header.Value);
+                        }
+                        else message.Headers.TryAddWithoutValidation(header.Key, header.Value);
+                    }
+                    using (var response = await client.SendAsync(message, cancel.Token))
+                    {
+                        responseCode = (long)response.StatusCode;
+                        var body = await response.Content.ReadAsByteArrayAsync(cancel.Token);
+                        if (downloadHandler != null) downloadHandler.data = body;
+                        if (!response.IsSuccessStatusCode) error = "HTTP/1.1 " + responseCode + " " + response.ReasonPhrase;
+                    }
+                }
+                catch (OperationCanceledException) when (cancel.IsCancellationRequested)
+                {
+                    error = "Request timeout";
+                }
+                catch (HttpRequestException e)
+                {
+                    error = e.InnerException is System.Net.Sockets.SocketException ? "Cannot connect to destination host" : e.Message;
+                }
+            }
+        }
+
+        public void Dispose() { }
+    }
+}
