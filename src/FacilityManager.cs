@@ -144,6 +144,7 @@ public class FacilityManager : MonoBehaviour
             facilityUpgrade.Purchase();
             ShowUpgradeNews(facilityUpgrade);
         }
+        RecalcFacilityCost(true);
         SetEffectBuff();
     }
 

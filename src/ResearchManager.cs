@@ -61,7 +61,7 @@ public class ResearchManager : MonoBehaviour
 			research.order = loadedResearches[i];
 			research.SetLevel(loadedResearches[i + 1]);
 			research.baseCost = System.Math.Round(firstResearchCost * System.Math.Pow(costExponential, research.order), 0);
-			research.cost = research.baseCost * System.Math.Pow(costExponential, research.level);
+			research.cost = System.Math.Round(research.baseCost * System.Math.Pow(costExponential, research.level));
 		}
 		unopenedResearches = researches.Values.ToList().FindAll(x => x.level == 0);
 		openedResearchCount = GetOpenedResearchCount();
