@@ -67,6 +67,9 @@ public class Commands
         var button = scene.canvas.GetComponentsInChildren<Button>().Where(b => Matches(b.transform, name)).Skip(k - 1).FirstOrDefault();
         if (button == null) { output.WriteLine("no active button " + name); return false; }
         button.OnPointerDown(Pointer());
+        // As Unity's event system after a pointer-down: the scroll list the press is in stops (initializePotentialDrag).
+        var scroll = button.GetComponentInParent<ScrollRect>();
+        if (scroll != null) scroll.velocity = Vector2.zero;
         button.OnPointerClick(Pointer());
         return true;
     }
@@ -77,10 +80,14 @@ public class Commands
         var target = scene.canvas.GetComponentsInChildren<RectTransform>().FirstOrDefault(t => Matches(t, name) && t.GetComponent<IDragHandler>() != null);
         if (target == null) { output.WriteLine("nothing to drag at " + name); return; }
         var scroll = target.GetComponent<ScrollRect>();
-        var data = Pointer(scroll != null && !scroll.horizontal ? new Vector2(0, dx) : new Vector2(dx, 0));
-        foreach (var h in target.gameObject.GetComponentsInChildren<IBeginDragHandler>().Where(h => ((Component)h).gameObject == target.gameObject)) h.OnBeginDrag(data);
-        foreach (var h in target.gameObject.GetComponentsInChildren<IDragHandler>().Where(h => ((Component)h).gameObject == target.gameObject)) h.OnDrag(data);
-        foreach (var h in target.gameObject.GetComponentsInChildren<IEndDragHandler>().Where(h => ((Component)h).gameObject == target.gameObject)) h.OnEndDrag(data);
+        Func<float, PointerEventData> data = d => Pointer(scroll != null && !scroll.horizontal ? new Vector2(0, d) : new Vector2(d, 0));
+        // As Unity's event system: no drag below the pixel drag threshold; the first drag event carries the threshold, the next one the rest.
+        float threshold = Math.Sign(dx) * EventSystem.current.pixelDragThreshold;
+        if (Math.Abs(dx) < Math.Abs(threshold)) { output.WriteLine("no drag: below the drag threshold " + Math.Abs(threshold)); return; }
+        foreach (var h in target.gameObject.GetComponentsInChildren<IBeginDragHandler>().Where(h => ((Component)h).gameObject == target.gameObject)) h.OnBeginDrag(data(dx));
+        foreach (var d in new[] { threshold, dx - threshold })
+            foreach (var h in target.gameObject.GetComponentsInChildren<IDragHandler>().Where(h => ((Component)h).gameObject == target.gameObject)) h.OnDrag(data(d));
+        foreach (var h in target.gameObject.GetComponentsInChildren<IEndDragHandler>().Where(h => ((Component)h).gameObject == target.gameObject)) h.OnEndDrag(data(dx));
     }
 
     static readonly Regex RichText = new Regex("</?(color|size|b|i)(=[^>]*)?>");
