@@ -18,6 +18,7 @@ public class Fatirus : MonoBehaviour
 
     private DateTime lastCalorieChangeInvokedTime = DateTime.MinValue;
     private bool waitingForCalorieChangeInvoke = false;
+    private Coroutine autoCollector;
 
     public double totalCalorieWholeLife { get; private set; }
     public double totalCalorieThisLife { get; private set; }
@@ -146,7 +147,9 @@ public class Fatirus : MonoBehaviour
         
         CalcCalorieProduction();
 
-        StartCoroutine(AutoCollectCalorie());
+        if (autoCollector != null)
+            StopCoroutine(autoCollector);
+        autoCollector = StartCoroutine(AutoCollectCalorie());
 
     }
 
