@@ -94,7 +94,7 @@ public sealed class Game
     /// <summary>Frames until the load has finished and every request is answered.</summary>
     public void Loaded()
     {
-        Assert.True(Until(() => !Get<LoadingPanel>().gameObject.activeSelf && !Engine.requestsInFlight), "the game did not load");
+        Assert.True(Until(() => !Get<LoadingPanel>().gameObject.activeSelf && !Engine.requestsInFlight, 20), "the game did not load");
         Step(0.2f);
     }
 

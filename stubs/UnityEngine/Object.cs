@@ -28,10 +28,8 @@ namespace UnityEngine
         public static implicit operator bool(Object o) { return !IsNull(o); }
         public override bool Equals(object other) { return ReferenceEquals(this, other) || (other == null && destroyed); }
         public override int GetHashCode() { return base.GetHashCode(); }
-        public override string ToString() { return name + " (" + GetType().Name + ")"; }
 
         public static T Instantiate<T>(T original, Transform parent) where T : Object { return Engine.Clone(original, parent); }
-        public static T Instantiate<T>(T original) where T : Object { return Engine.Clone(original, null); }
         public static void Destroy(Object obj) { if (obj) Engine.destroyQueue.Add(obj); }
     }
 
@@ -84,7 +82,6 @@ namespace UnityEngine
             return list.ToArray();
         }
 
-        public GameObject gameObject { get { return this; } }
         public bool activeSelf { get { return m_IsActive; } }
         public bool activeInHierarchy { get { return m_IsActive && (transform.parent == null ? !destroyed : transform.parent.gameObject.activeInHierarchy); } }
 
@@ -154,7 +151,6 @@ namespace UnityEngine
             Engine.RefreshTree(gameObject);
         }
 
-        public int GetSiblingIndex() { return parentTransform == null ? 0 : parentTransform.children.IndexOf(this); }
         public void SetSiblingIndex(int index)
         {
             if (parentTransform == null) return;
@@ -164,16 +160,6 @@ namespace UnityEngine
         }
         public void SetAsLastSibling() { SetSiblingIndex(int.MaxValue); }
 
-        public Transform Find(string path)
-        {
-            Transform current = this;
-            foreach (var part in path.Split('/'))
-            {
-                current = current.children.FirstOrDefault(c => c.gameObject.name == part);
-                if (current == null) return null;
-            }
-            return current;
-        }
     }
 
     public class RectTransform : Transform

@@ -36,7 +36,6 @@ namespace UnityEngine.Purchasing
     {
         readonly List<Product> products;
         internal ProductCollection(IEnumerable<Product> products) { this.products = products.ToList(); }
-        public Product[] all { get { return products.ToArray(); } }
         public Product WithID(string id) { return products.FirstOrDefault(p => p.definition.id == id); }
     }
 
