@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
@@ -11,19 +10,9 @@ public class FeverRebirthJobsTests
     /// <summary>Saves a game whose fatirus list is the given one (GameManager.SaveData's layout) and answers the prefs file of its player.</summary>
     static string SavedGame(Server server, params double[] fatirus)
     {
-        var prefs = Path.Combine(Directory.CreateTempSubdirectory("prefs").FullName, "prefs.json");
-        Game.Prepare(prefs);
-        var go = new GameObject("NetworkManager");
-        go.SetActive(false);
-        var network = go.AddComponent<NetworkManager>();
-        Game.SetPrivate(network, "serverUrl", server.url);
-        go.SetActive(true);
         var data = new GameData();
         data.fatirus.AddRange(fatirus);
-        bool saved = false;
-        network.Request(Api.SaveData, "{\"data\":\"" + Security.Encrypt(JsonUtility.ToJson(data)) + "\"}", false, (e, json) => saved = e == ServerErrorCode.None);
-        Assert.True(Game.Until(() => saved), "the game was not saved");
-        return prefs;
+        return Game.SavedGame(server, data);
     }
 
     static Game NewPlayer(Server server)

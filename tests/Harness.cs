@@ -69,6 +69,28 @@ public sealed class Game
         Engine.Reset();
     }
 
+    /// <summary>A NetworkManager in its own GameObject, its serverUrl set before Awake as the scene sets it.</summary>
+    public static NetworkManager Network(string serverUrl, string prefsPath = null)
+    {
+        Prepare(prefsPath);
+        var go = new GameObject("NetworkManager");
+        go.SetActive(false);
+        var network = go.AddComponent<NetworkManager>();
+        SetPrivate(network, "serverUrl", serverUrl);
+        go.SetActive(true);
+        return network;
+    }
+
+    /// <summary>Stores the data on the server as GameManager.SaveData does, for a new player; answers that player's prefs file.</summary>
+    public static string SavedGame(Server server, GameData data)
+    {
+        var prefs = Path.Combine(Directory.CreateTempSubdirectory("prefs").FullName, "prefs.json");
+        bool saved = false;
+        Network(server.url, prefs).Request(Api.SaveData, "{\"data\":\"" + Security.Encrypt(JsonUtility.ToJson(data)) + "\"}", false, (e, json) => saved = e == ServerErrorCode.None);
+        Assert.True(Until(() => saved), "the save was not stored");
+        return prefs;
+    }
+
     public T Get<T>() where T : MonoBehaviour { return scene.Get<T>(); }
     public Fatirus fatirus { get { return Get<Fatirus>(); } }
 

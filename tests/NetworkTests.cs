@@ -5,17 +5,6 @@ using Xunit;
 // NetworkManager as the game calls it, in a GameObject, with frames stepped, against the server stand-in.
 public class NetworkTests
 {
-    static NetworkManager Manager(string serverUrl)
-    {
-        Game.Prepare();
-        var go = new GameObject("NetworkManager");
-        go.SetActive(false);
-        var network = go.AddComponent<NetworkManager>();
-        Game.SetPrivate(network, "serverUrl", serverUrl);
-        go.SetActive(true);
-        return network;
-    }
-
     static (ServerErrorCode, string) Call(NetworkManager network, Api api, string parameters)
     {
         (ServerErrorCode, string) answer = (ServerErrorCode.Unknown, null);
@@ -30,7 +19,7 @@ public class NetworkTests
     {
         using (var server = new Server())
         {
-            var network = Manager(server.url);
+            var network = Game.Network(server.url);
             ServerErrorCode login = ServerErrorCode.Unknown;
             network.Login(e => login = e);
             Assert.True(Game.Until(() => login != ServerErrorCode.Unknown));
@@ -48,7 +37,7 @@ public class NetworkTests
     {
         using (var server = new Server())
         {
-            var network = Manager(server.url);
+            var network = Game.Network(server.url);
             Assert.Equal(ServerErrorCode.None, Call(network, Api.SaveData, "{\"data\":\"abc+/=\"}").Item1);
             var data = JsonUtility.FromJson<JsonGameData>(Call(network, Api.LoadData, "{\"appVersion\":\"1.0\"}").Item2);
             Assert.False(data.newUser);
@@ -61,7 +50,7 @@ public class NetworkTests
     {
         using (var server = new Server("--token-lifetime", "1"))
         {
-            var network = Manager(server.url);
+            var network = Game.Network(server.url);
             Assert.Equal(ServerErrorCode.None, Call(network, Api.SaveData, "{\"data\":\"one\"}").Item1);
             var access = PlayerPrefs.GetString("AccessToken");
             var refresh = PlayerPrefs.GetString("RefreshToken");
@@ -79,7 +68,7 @@ public class NetworkTests
     {
         using (var server = new Server())
         {
-            var network = Manager(server.url);
+            var network = Game.Network(server.url);
             PlayerPrefs.SetString("AccessToken", "stale");
             PlayerPrefs.SetString("RefreshToken", "refused");
             Assert.Equal(ServerErrorCode.None, Call(network, Api.SaveData, "{\"data\":\"x\"}").Item1);
@@ -90,7 +79,7 @@ public class NetworkTests
     [Fact]
     public void NoServerGivesServerError()
     {
-        var network = Manager("http://127.0.0.1:" + Server.FreePort());
+        var network = Game.Network("http://127.0.0.1:" + Server.FreePort());
         var (e, json) = Call(network, Api.LoadData, "{}");
         Assert.Equal(ServerErrorCode.ServerError, e);
         Assert.Null(json);

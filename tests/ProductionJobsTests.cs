@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -10,20 +9,11 @@ public class ProductionJobsTests
     /// <summary>A returning player: the save is posted as GameManager.SaveData lays it out, then the scene loads it.</summary>
     static Game Saved(Server server, double calories, int level = 1, double caramel = 0, int[] facility = null, int[] ability = null)
     {
-        Game.Prepare(Path.Combine(Directory.CreateTempSubdirectory("prefs").FullName, "prefs.json"));
-        var go = new GameObject("NetworkManager");
-        go.SetActive(false);
-        var network = go.AddComponent<NetworkManager>();
-        Game.SetPrivate(network, "serverUrl", server.url);
-        go.SetActive(true);
         var data = new GameData();
         data.fatirus.AddRange(new double[] { calories, calories, calories, caramel, caramel, 0, level, 0, 0, 0 });
         data.ability.AddRange(ability ?? new[] { 1 });
         data.facility.AddRange(facility ?? new int[0]);
-        bool saved = false;
-        network.Request(Api.SaveData, "{\"data\":\"" + Security.Encrypt(JsonUtility.ToJson(data)) + "\"}", false, (e, json) => saved = e == ServerErrorCode.None);
-        Assert.True(Game.Until(() => saved), "the save was not stored");
-        var game = new Game(server.url, Engine.prefsPath);
+        var game = new Game(server.url, Game.SavedGame(server, data));
         game.Loaded();
         return game;
     }
