@@ -119,7 +119,7 @@ namespace UnityEngine
             for (var t = info.Type; t != null && t != typeof(object); t = t.BaseType)
                 foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
-                    if (f.IsNotSerialized || !(f.IsPublic || f.IsDefined(typeof(SerializeField)))) continue;
+                    if (f.IsDefined(typeof(NonSerializedAttribute)) || !(f.IsPublic || f.IsDefined(typeof(SerializeField)))) continue;
                     var property = info.CreateJsonPropertyInfo(f.FieldType, f.Name);
                     property.Get = f.GetValue;
                     property.Set = f.SetValue;
