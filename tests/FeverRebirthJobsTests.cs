@@ -15,14 +15,6 @@ public class FeverRebirthJobsTests
         return Game.SavedGame(server, data);
     }
 
-    static Game NewPlayer(Server server)
-    {
-        var game = new Game(server.url);
-        game.Loaded();
-        game.Get<CutToon>().gameObject.SetActive(false);
-        return game;
-    }
-
     static List<string> RunningFevers()
     {
         return FeverBox.instance.fevers.Values.Where(f => f.coroutine != null).Select(f => f.title).ToList();
@@ -49,7 +41,7 @@ public class FeverRebirthJobsTests
     {
         using (var server = new Server())
         {
-            var game = NewPlayer(server);
+            var game = Game.Started(server);
             game.Run("tap 1499");
             Game.Step(0.6f);
             Assert.Contains("FeverBox/tapLabel: 1499/1500", game.Show("FeverBox"));
@@ -111,7 +103,7 @@ public class FeverRebirthJobsTests
     {
         using (var server = new Server())
         {
-            var game = NewPlayer(server);
+            var game = Game.Started(server);
             var panel = game.Get<FatirusPanel>();
             Assert.False(Game.Private<GameObject>(panel, "rebirthView").activeSelf);
             game.fatirus.AddCalorie(2e11);
@@ -153,7 +145,7 @@ public class FeverRebirthJobsTests
     {
         using (var server = new Server())
         {
-            var game = NewPlayer(server);
+            var game = Game.Started(server);
             GameManager.instance.AddCaramel(1e5f);
             var research = ResearchManager.instance.researches[ResearchType.FeverRequiredTap];
             while (research.level == 0) ResearchManager.instance.OpenResearch();
@@ -173,7 +165,7 @@ public class FeverRebirthJobsTests
     {
         using (var server = new Server())
         {
-            var game = NewPlayer(server);
+            var game = Game.Started(server);
             for (int i = 0; i < 5; i++) game.fatirus.PurchaseAutoFever();
             game.Run("tap 1500");
             Game.Step(0.6f);
@@ -242,7 +234,7 @@ public class FeverRebirthJobsTests
     {
         using (var server = new Server())
         {
-            var game = NewPlayer(server);
+            var game = Game.Started(server);
             game.fatirus.AddCalorie(2e11);
             Game.Step(0.5f);
             var rebirthButton = Game.Private<Button>(game.Get<FatirusPanel>(), "rebirthButton");
@@ -285,7 +277,7 @@ public class FeverRebirthJobsTests
     {
         using (var server = new Server())
         {
-            var game = NewPlayer(server);
+            var game = Game.Started(server);
             game.Press("statButton");
             Game.Step(0.5f);
             game.Press("resetDataButton");

@@ -120,6 +120,15 @@ public sealed class Game
         Step(0.2f);
     }
 
+    /// <summary>A player past the cut-toon, loaded (a new one has the 200 garnets of the first load).</summary>
+    public static Game Started(Server server, string prefsPath = null)
+    {
+        var game = new Game(server.url, prefsPath);
+        game.Loaded();
+        game.Get<CutToon>().gameObject.SetActive(false);
+        return game;
+    }
+
     public void Run(string command) { commands.Execute(command); }
     public bool Press(string name, int k = 1) { return commands.Press(name, k); }
     public string Show(string name = null) { return string.Join("\n", commands.Show(name)); }

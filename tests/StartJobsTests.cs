@@ -90,9 +90,7 @@ public class StartJobsTests
     {
         using (var server = new Server())
         {
-            var game = new Game(server.url);
-            game.Loaded();
-            game.Get<CutToon>().gameObject.SetActive(false);
+            var game = Game.Started(server);
             game.fatirus.AddCalorie(100);
             AbilityManager.instance.LevelupAbility(AbilityManager.instance.abilities[AbilityType.VirusDuty], LevelupType.One);
             var before = game.fatirus.ownCalorie;
@@ -146,9 +144,7 @@ public class StartJobsTests
     {
         using (var server = new Server())
         {
-            var game = new Game(server.url);
-            game.Loaded();
-            game.Get<CutToon>().gameObject.SetActive(false);
+            var game = Game.Started(server);
             game.Press("statButton");
             Game.Step(0.5f);
             Assert.True(game.Get<StatPanel>().gameObject.activeSelf);

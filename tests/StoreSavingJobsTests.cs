@@ -11,15 +11,6 @@ using Xunit;
 // against the server stand-in.
 public class StoreSavingJobsTests
 {
-    /// <summary>A new player past the cut-toon, loaded, with the 200 garnets of the first load.</summary>
-    static Game Started(Server server, string prefs = null)
-    {
-        var game = new Game(server.url, prefs);
-        game.Loaded();
-        game.Get<CutToon>().gameObject.SetActive(false);
-        return game;
-    }
-
     /// <summary>What the server keeps for the player, read back as GameManager.LoadData reads it.</summary>
     static GameData ServerSave(Game game)
     {
@@ -41,7 +32,7 @@ public class StoreSavingJobsTests
     {
         using (var server = new Server())
         {
-            var game = Started(server);
+            var game = Game.Started(server);
             Assert.True(game.Press("StoreTab"));
             Game.Step(0.5f);
             Assert.Contains("StorePanel/ownGarnet: 200", game.Show("ownGarnet"));
@@ -77,7 +68,7 @@ public class StoreSavingJobsTests
     {
         using (var server = new Server())
         {
-            var game = Started(server);
+            var game = Game.Started(server);
             var store = game.Get<StorePanel>();
             game.fatirus.ConsumeGarnet(150);
             store.PurchaseByGarnet((int)GarnetProductType.HeavyMachineTapSampler);
@@ -94,7 +85,7 @@ public class StoreSavingJobsTests
     {
         using (var server = new Server())
         {
-            var game = Started(server);
+            var game = Game.Started(server);
             game.Press("StoreTab");
             Game.Step(0.5f);
             var store = game.Get<StorePanel>();
@@ -126,7 +117,7 @@ public class StoreSavingJobsTests
     {
         using (var server = new Server())
         {
-            var game = Started(server);
+            var game = Game.Started(server);
             game.Press("StoreTab");
             Game.Step(0.5f);
             var store = game.Get<StorePanel>();
@@ -149,8 +140,8 @@ public class StoreSavingJobsTests
     {
         using (var server = new Server())
         {
-            var game = Started(server);
-            game = Started(server, Engine.prefsPath);
+            var game = Game.Started(server);
+            game = Game.Started(server, Engine.prefsPath);
             game.Run("tap 5");
             Game.Step(100);
             Assert.Equal(0, ServerSave(game).fatirus[2]);
@@ -168,7 +159,7 @@ public class StoreSavingJobsTests
             game.Run("quit");
             Assert.Equal(14, ServerSave(game).fatirus[2]);
 
-            game = Started(server, Engine.prefsPath);
+            game = Game.Started(server, Engine.prefsPath);
             Assert.Equal(14, game.fatirus.ownCalorie);
             game.Get<StorePanel>().PurchaseByGarnet((int)GarnetProductType.MachineTapSampler);
             Assert.Equal(150, ServerSave(game).fatirus[7]);
@@ -180,7 +171,7 @@ public class StoreSavingJobsTests
     {
         using (var server = new Server())
         {
-            var game = Started(server);
+            var game = Game.Started(server);
             game.fatirus.AddCalorie(1e9);
             FacilityManager.instance.PurchaseFacility(FacilityManager.instance.facilities[FacilityType.Hamburger], LevelupType.Ten);
             FacilityManager.instance.PurchaseUpgrade(FacilityManager.instance.upgrades[FacilityUpgradeType.Hamburger1]);
@@ -220,7 +211,7 @@ public class StoreSavingJobsTests
     {
         using (var server = new Server())
         {
-            var game = Started(server);
+            var game = Game.Started(server);
             var shown = new List<string>();
             Action<float> watch = seconds =>
             {
@@ -255,7 +246,7 @@ public class StoreSavingJobsTests
     {
         using (var server = new Server())
         {
-            var game = Started(server);
+            var game = Game.Started(server);
             game.fatirus.AddCalorie(1234);
             game.Press("statButton");
             Game.Step(0.5f);
@@ -293,7 +284,7 @@ public class StoreSavingJobsTests
             Engine.dpi = 480;
             try
             {
-                var game = Started(server);
+                var game = Game.Started(server);
                 Assert.Equal(6 * 480 / 150, EventSystem.current.pixelDragThreshold);
                 game.Run("drag FatirusPanel/scrollView 18");
                 Assert.Contains("no drag: below the drag threshold 19", game.output.ToString());
@@ -334,7 +325,7 @@ public class StoreSavingJobsTests
     {
         using (var server = new Server())
         {
-            var game = Started(server);
+            var game = Game.Started(server);
             game.Press("ResearchTab");
             Game.Step(0.5f);
             GameManager.instance.AddCaramel(3);
