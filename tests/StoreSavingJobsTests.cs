@@ -138,7 +138,7 @@ public class StoreSavingJobsTests
     [Fact]
     public void GameIsSavedEvery120SecondsOnFocusLossOnQuitAndOnAGarnetChange()
     {
-        using (var server = new Server())
+        using (var server = new Server("--token-lifetime", "2"))
         {
             var game = Game.Started(server);
             game = Game.Started(server, Engine.prefsPath);
@@ -155,10 +155,9 @@ public class StoreSavingJobsTests
             Engine.Broadcast("OnApplicationFocus", false);
             Assert.Equal(10, ServerSave(game).fatirus[2]);
 
-            game.Run("tap 4");
-            game.Run("quit");
-            Assert.Equal(14, ServerSave(game).fatirus[2]);
-
+            // The host's own loop quits when input ends, after the access token has expired.
+            Console.SetIn(new System.IO.StringReader("wait 3\ntap 4\n"));
+            Program.Main(new[] { "--server", server.url, "--prefs", Engine.prefsPath });
             game = Game.Started(server, Engine.prefsPath);
             Assert.Equal(14, game.fatirus.ownCalorie);
             game.Get<StorePanel>().PurchaseByGarnet((int)GarnetProductType.MachineTapSampler);
