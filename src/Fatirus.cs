@@ -272,7 +272,7 @@ public class Fatirus : MonoBehaviour
         {
             expectedLevel = (int)Math.Max(Math.Floor(Math.Log(totalCalorieWholeLife / baseExperience, 2)) + 2, 1);
 
-            processedExperience = requiredExperience;
+            processedExperience = Math.Pow(2, expectedLevel - 2) * baseExperience;
             requiredExperience = Math.Pow(2, expectedLevel - 1) * baseExperience;
 
             OnExpectedLevelChanged.Invoke();

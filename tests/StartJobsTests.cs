@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
@@ -58,6 +59,7 @@ public class StartJobsTests
             Assert.Equal(200, game.fatirus.ownGarnet);
             Assert.Equal(10, FacilityManager.instance.facilities[FacilityType.Hamburger].qty);
             Assert.True(FacilityManager.instance.upgrades[FacilityUpgradeType.Hamburger1].purchased);
+            Assert.Contains(Game.Private<List<string>>(game.Get<NewsFeed>(), "generalNewsList"), news => news.Contains("5단 치즈 버거 출시"));
             Assert.Equal(11, AbilityManager.instance.abilities[AbilityType.VirusDuty].level);
             Assert.Equal(1, ResearchManager.instance.GetOpenedResearchCount());
             Assert.Equal(5, game.fatirus.ownCaramel);
@@ -136,6 +138,9 @@ public class StartJobsTests
             Assert.Equal(0.5f, Game.Private<Image>(game.Get<MainView>(), "experienceGauge").fillAmount, 3);
             Game.Step(3);
             Assert.Equal(0f, effect.alpha);
+            game.fatirus.AddCalorie(1.29e10);   // three levels at once: the gauge starts at level 5's start
+            Assert.True(Game.Until(() => game.Show("MainView").Contains("예상 Lv: 5")));
+            Assert.Contains("experienceProgressLabel: 80.00%", game.Show("MainView"));
         }
     }
 
