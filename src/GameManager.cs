@@ -95,13 +95,14 @@ public class GameManager : MonoBehaviour
             ResearchManager.instance.Initialize(gameData.research);
             AbilityManager.instance.Initialize(gameData.ability);
             FeverBox.instance.Initialize(gameData.fevers);
-            FacilityManager.instance.Initialize(gameData.facility, gameData.facilityUpgrade);
             fatirus.Initialize(gameData.fatirus);
             if (isNewUser)
             {
                 fatirus.AddGarnet(200);
             }
             newsFeed.Initialize();
+            FacilityManager.instance.Initialize(gameData.facility, gameData.facilityUpgrade);
+            fatirus.CalcCalorieProduction();
 
             isInitialized = true;
             OnInitialized();
