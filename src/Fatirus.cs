@@ -235,6 +235,7 @@ public class Fatirus : MonoBehaviour
     {
         totalCaramel += addedCaramel;
         ownCaramel += addedCaramel;
+        CalcCalorieProduction();
 
         OnCaramelChanged.Invoke();
     }

@@ -333,6 +333,7 @@ public class StoreSavingJobsTests
             Assert.Equal(5, game.fatirus.totalCaramel);
             Assert.Contains("ownCaramelLabel: 5", game.Show("ResearchPanel"));
             Assert.Contains("currentCaramelBuffLabel: 카라멜 버프: 50%", game.Show("ResearchPanel"));
+            Assert.Equal(1.5, game.fatirus.tapCalorie);
         }
     }
 }
