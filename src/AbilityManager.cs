@@ -102,8 +102,8 @@ public class AbilityManager : MonoBehaviour
         }
 
 
-        fatirus.ConsumeCalorie(cost);
         fatirus.CalcCalorieProduction();
+        fatirus.ConsumeCalorie(cost);
 
         OnAbilityLevelup.Invoke(ability);
     }

@@ -123,7 +123,7 @@ public class ProductionJobsTests
 
             game.Press("abilityView/FatirusPanelAbility(Clone)/levelupButton", 1);
             Assert.Equal(2, game.fatirus.tapCalorie);
-            Assert.True(Game.Until(() => game.Show("FatirusPanel").Contains("FatirusPanel/tapCalorieLabel: 탭 칼로리: 2")));
+            Assert.Contains("FatirusPanel/tapCalorieLabel: 탭 칼로리: 2", game.Show("FatirusPanel"));
             game.Press("abilityView/FatirusPanelAbility(Clone)/levelupButton", 2);
             Assert.Contains("level: Lv. 1 / 25", game.Show("abilityView"));
             Assert.Contains("Fatirus/cpsLabel: CPS: 7.7b", game.Show("Fatirus/"));
