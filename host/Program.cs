@@ -147,15 +147,13 @@ public static class Program
                 catch (Exception e) { Console.WriteLine(e.Message); }
             }
             if (!Engine.quitRequested && input.IsCompleted && clock.Elapsed.TotalSeconds >= resumeAt) Application.Quit();
-            // After Application.Quit, frames run on for a moment so that the save it sent reaches the server:
-            // until a frame that began with no request in flight (so handled every answer) started none.
+            // After Application.Quit, frames run on for a moment so that the save it sent reaches the server.
             if (Engine.quitRequested && quitAt == double.MaxValue) quitAt = clock.Elapsed.TotalSeconds + 2;
-            bool answered = !Engine.requestsInFlight;
+            if (Engine.quitRequested && !Engine.requestsInFlight) break;
 
             double now = clock.Elapsed.TotalSeconds;
             Engine.RunFrame((float)(now - last));
             last = now;
-            if (Engine.quitRequested && answered && !Engine.requestsInFlight) break;
             int frameRate = Application.targetFrameRate > 0 ? Application.targetFrameRate : 60;
             double sleep = last + 1.0 / frameRate - clock.Elapsed.TotalSeconds;
             if (sleep > 0) Thread.Sleep(TimeSpan.FromSeconds(sleep));

@@ -32,7 +32,7 @@ namespace UnityEngine
     {
         internal readonly MonoBehaviour owner;
         readonly IEnumerator routine;
-        internal bool finished;
+        internal bool finished, waitsForOperation;
         Func<bool> ready = () => true;
         int yieldedFrame = -1;
 
@@ -54,6 +54,7 @@ namespace UnityEngine
                 return;
             }
             yieldedFrame = Time.frameCount;
+            waitsForOperation = routine.Current is AsyncOperation;
             switch (routine.Current)
             {
                 case WaitForSeconds w: { float until = Time.time + w.seconds; ready = () => Time.time >= until; break; }
@@ -80,8 +81,8 @@ namespace UnityEngine
         public static int screenWidth = 720, screenHeight = 1280;
         public static float dpi = 320;
 
-        /// <summary>True while a UnityWebRequest is on its way.</summary>
-        public static bool requestsInFlight { get { return Networking.UnityWebRequest.inFlight > 0; } }
+        /// <summary>True while a coroutine waits for a UnityWebRequest, until the frame that hands it the answer.</summary>
+        public static bool requestsInFlight { get { return coroutines.Any(c => !c.finished && c.waitsForOperation); } }
 
         /// <summary>Forgets every object, coroutine and the clock, for a new scene in the same process.</summary>
         public static void Reset()

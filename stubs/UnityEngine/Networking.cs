@@ -29,7 +29,6 @@ namespace UnityEngine.Networking
     public class UnityWebRequest
     {
         static readonly HttpClient client = new HttpClient { Timeout = Timeout.InfiniteTimeSpan };
-        internal static int inFlight;
         readonly Dictionary<string, string> headers = new Dictionary<string, string>();
 
         public UnityWebRequest(string url, string method) { this.url = url; this.method = method; }
@@ -46,12 +45,10 @@ namespace UnityEngine.Networking
         public UnityWebRequestAsyncOperation SendWebRequest()
         {
             var operation = new UnityWebRequestAsyncOperation();
-            Interlocked.Increment(ref inFlight);
             Task.Run(async () =>
             {
                 await Send();
                 operation.done = true;
-                Interlocked.Decrement(ref inFlight);
             });
             return operation;
         }
