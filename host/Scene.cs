@@ -3,7 +3,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
@@ -211,16 +210,8 @@ public class Scene
         return button;
     }
 
-    static IEnumerable<FieldInfo> SerializedFields(Type type)
-    {
-        var chain = new List<Type>();
-        for (var t = type; t != typeof(MonoBehaviour); t = t.BaseType) chain.Insert(0, t);
-        return chain.SelectMany(t => t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-            .Where(f => !f.IsInitOnly && (f.IsPublic || f.IsDefined(typeof(SerializeField))));
-    }
-
-    static T Field<T>(object script, string name) { return (T)SerializedFields(script.GetType()).First(f => f.Name == name).GetValue(script); }
-    static void Set(object script, string name, object value) { SerializedFields(script.GetType()).First(f => f.Name == name).SetValue(script, value); }
+    static T Field<T>(object script, string name) { return (T)Engine.SerializedFields(script.GetType()).First(f => f.Name == name).GetValue(script); }
+    static void Set(object script, string name, object value) { Engine.SerializedFields(script.GetType()).First(f => f.Name == name).SetValue(script, value); }
 
     // Fills each empty serialized field the way the inspector would: the scene's instance for a script field, the
     // prefab for a prefab field, a child object with that component for a UI field, a blank placeholder for art.
@@ -228,7 +219,7 @@ public class Scene
     {
         bool listElement = script.transform.parent == prefabHolder.transform && !(script is PopupAlert);
         var made = new Dictionary<string, GameObject>();
-        foreach (var f in SerializedFields(script.GetType()))
+        foreach (var f in Engine.SerializedFields(script.GetType()))
         {
             var current = f.GetValue(script);
             if (current != null && !(current is UnityEngine.Object o && !o)) continue;

@@ -240,16 +240,18 @@ namespace UnityEngine
             return copy;
         }
 
-        static bool Serialized(FieldInfo f)
+        /// <summary>The fields Unity serializes, base class first: instance fields, public or [SerializeField], neither readonly nor [NonSerialized].</summary>
+        public static IEnumerable<FieldInfo> SerializedFields(Type type)
         {
-            return !f.IsStatic && !f.IsInitOnly && !f.IsDefined(typeof(NonSerializedAttribute)) && (f.IsPublic || f.IsDefined(typeof(SerializeField)));
+            var chain = new List<Type>();
+            for (var t = type; t != null && t != typeof(object); t = t.BaseType) chain.Insert(0, t);
+            return chain.SelectMany(t => t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                .Where(f => !f.IsInitOnly && !f.IsDefined(typeof(NonSerializedAttribute)) && (f.IsPublic || f.IsDefined(typeof(SerializeField))));
         }
 
         static void CopyFields(Object from, Object to, Dictionary<Object, Object> map)
         {
-            for (var t = from.GetType(); t != null && t != typeof(object); t = t.BaseType)
-                foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly).Where(Serialized))
-                    f.SetValue(to, CopyValue(f.GetValue(from), map));
+            foreach (var f in SerializedFields(from.GetType())) f.SetValue(to, CopyValue(f.GetValue(from), map));
         }
 
         static object CopyValue(object value, Dictionary<Object, Object> map)

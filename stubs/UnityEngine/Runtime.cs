@@ -4,7 +4,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Text.Json;
 using System.Text.Json.Serialization.Metadata;
 
@@ -116,15 +115,13 @@ namespace UnityEngine
         {
             if (info.Kind != JsonTypeInfoKind.Object || info.Type.Namespace == "System" || info.Type.Namespace?.StartsWith("System.") == true) return;
             info.Properties.Clear();
-            for (var t = info.Type; t != null && t != typeof(object); t = t.BaseType)
-                foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                {
-                    if (f.IsDefined(typeof(NonSerializedAttribute)) || !(f.IsPublic || f.IsDefined(typeof(SerializeField)))) continue;
-                    var property = info.CreateJsonPropertyInfo(f.FieldType, f.Name);
-                    property.Get = f.GetValue;
-                    property.Set = f.SetValue;
-                    info.Properties.Add(property);
-                }
+            foreach (var f in Engine.SerializedFields(info.Type))
+            {
+                var property = info.CreateJsonPropertyInfo(f.FieldType, f.Name);
+                property.Get = f.GetValue;
+                property.Set = f.SetValue;
+                info.Properties.Add(property);
+            }
         }
 
         public static T FromJson<T>(string json)
