@@ -84,10 +84,12 @@ public class Commands
         // As Unity's event system: no drag below the pixel drag threshold; the first drag event carries the threshold, the next one the rest.
         float threshold = Math.Sign(dx) * EventSystem.current.pixelDragThreshold;
         if (Math.Abs(dx) < Math.Abs(threshold)) { output.WriteLine("no drag: below the drag threshold " + Math.Abs(threshold)); return; }
-        foreach (var h in target.gameObject.GetComponentsInChildren<IBeginDragHandler>().Where(h => ((Component)h).gameObject == target.gameObject)) h.OnBeginDrag(data(dx));
+        // Every handler on the target's own object, as ExecuteEvents sends them.
+        IEnumerable<T> Handlers<T>() { return target.gameObject.GetComponentsInChildren<T>().Where(h => ((Component)(object)h).gameObject == target.gameObject); }
+        foreach (var h in Handlers<IBeginDragHandler>()) h.OnBeginDrag(data(dx));
         foreach (var d in new[] { threshold, dx - threshold })
-            foreach (var h in target.gameObject.GetComponentsInChildren<IDragHandler>().Where(h => ((Component)h).gameObject == target.gameObject)) h.OnDrag(data(d));
-        foreach (var h in target.gameObject.GetComponentsInChildren<IEndDragHandler>().Where(h => ((Component)h).gameObject == target.gameObject)) h.OnEndDrag(data(dx));
+            foreach (var h in Handlers<IDragHandler>()) h.OnDrag(data(d));
+        foreach (var h in Handlers<IEndDragHandler>()) h.OnEndDrag(data(dx));
     }
 
     static readonly Regex RichText = new Regex("</?(color|size|b|i)(=[^>]*)?>");
