@@ -7,12 +7,14 @@ using Xunit;
 // Jobs 9, 10 and 11 (fever and ads, garnet specials, rebirth), run from the scene host/ builds against the server stand-in.
 public class FeverRebirthJobsTests
 {
-    /// <summary>Saves a game whose fatirus list is the given one (GameManager.SaveData's layout) and answers the prefs file of its player.</summary>
-    static string SavedGame(Server server, params double[] fatirus)
+    /// <summary>Saves a game whose fatirus list is the given one (GameManager.SaveData's layout) and loads its player.</summary>
+    static Game Saved(Server server, params double[] fatirus)
     {
         var data = new GameData();
         data.fatirus.AddRange(fatirus);
-        return Game.SavedGame(server, data);
+        var game = new Game(server.url, Game.SavedGame(server, data));
+        game.Loaded();
+        return game;
     }
 
     static List<string> RunningFevers()
@@ -72,8 +74,7 @@ public class FeverRebirthJobsTests
     {
         using (var server = new Server())
         {
-            var game = new Game(server.url, SavedGame(server, 1e3, 1e3, 1e3, 5, 5, 1, 2, 100, 0, 0));
-            game.Loaded();
+            var game = Saved(server, 1e3, 1e3, 1e3, 5, 5, 1, 2, 100, 0, 0);
             Assert.Contains("specialAbilityView/caloriePartyCostLabel: 30 / 100", game.Show("FatirusPanel"));
             Assert.Equal(1.5, game.fatirus.tapCalorie);
 
@@ -186,8 +187,7 @@ public class FeverRebirthJobsTests
     {
         using (var server = new Server())
         {
-            var game = new Game(server.url, SavedGame(server, 1e3, 1e3, 1e3, 5, 5, 1, 2, 140, 0, 0));
-            game.Loaded();
+            var game = Saved(server, 1e3, 1e3, 1e3, 5, 5, 1, 2, 140, 0, 0);
             for (int i = 0; i < 2; i++)
             {
                 game.Press("carpetBombButton");
@@ -208,8 +208,7 @@ public class FeverRebirthJobsTests
     {
         using (var server = new Server())
         {
-            var game = new Game(server.url, SavedGame(server, 1e3, 1e3, 1e3, 5, 5, 1, 2, 40, 0, 0));
-            game.Loaded();
+            var game = Saved(server, 1e3, 1e3, 1e3, 5, 5, 1, 2, 40, 0, 0);
             game.Press("carpetBombButton");
             Game.Step(0.5f);
             Assert.Equal(new[] { "가넷 부족.." }, game.Popups());
@@ -258,8 +257,7 @@ public class FeverRebirthJobsTests
     {
         using (var server = new Server())
         {
-            var game = new Game(server.url, SavedGame(server, 2e11, 2e11, 2e11, 8, 8, 1, 9, 0, 0, 0));
-            game.Loaded();
+            var game = Saved(server, 2e11, 2e11, 2e11, 8, 8, 1, 9, 0, 0, 0);
             game.Press("rebirthButton");
             Game.Step(0.5f);
             game.Press("yesButton");
