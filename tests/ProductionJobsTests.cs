@@ -257,10 +257,10 @@ public class ProductionJobsTests
             var manager = ResearchManager.instance;
             manager.OpenResearch();   // too few caramel
             Assert.Equal(0, manager.GetOpenedResearchCount());
-            GameManager.instance.AddCaramel(1e5f);
+            GameManager.instance.AddCaramel(1e6f);   // enough for the levels below whatever order the machine research opened in
             for (int i = 0; i < 20; i++) manager.OpenResearch();
             Assert.Equal(19, manager.GetOpenedResearchCount());
-            Assert.Equal(1e5 + 4 - Enumerable.Range(0, 19).Sum(i => Math.Round(5 * Math.Pow(1.5, i))), game.fatirus.ownCaramel);
+            Assert.Equal(1e6 + 4 - Enumerable.Range(0, 19).Sum(i => Math.Round(5 * Math.Pow(1.5, i))), game.fatirus.ownCaramel);
 
             Assert.Contains("FeverBox/tapLabel: 0/1480", game.Show("FeverBox"));
             var fevers = FeverBox.instance.fevers;
