@@ -114,6 +114,8 @@ public class GameManager : MonoBehaviour
     IEnumerator SaveByPeriod()
     {
         yield return new WaitForSeconds(saveInterval);
+        while (!isInitialized)
+            yield return new WaitForSeconds(saveInterval);
         SaveData();
     }
 

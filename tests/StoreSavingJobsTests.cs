@@ -162,6 +162,14 @@ public class StoreSavingJobsTests
             Assert.Equal(14, game.fatirus.ownCalorie);
             game.Get<StorePanel>().PurchaseByGarnet((int)GarnetProductType.MachineTapSampler);
             Assert.Equal(150, ServerSave(game).fatirus[7]);
+
+            // A load that failed saves nothing, though the server is back before the save interval ends.
+            server.Stop();
+            game = new Game(server.url, Engine.prefsPath);
+            Assert.True(Game.Until(() => game.Popups().Contains("서버 문제가..")));
+            server.Start();
+            Game.Step(121);
+            Assert.Equal(14, ServerSave(game).fatirus[2]);
         }
     }
 
