@@ -61,7 +61,7 @@ public class NetworkManager : MonoBehaviour
 
     private IEnumerator _Request(Api api, string parameters, int timeout, int retry, Action<ServerErrorCode, string> OnResponse)
     {
-        UnityWebRequest request = new UnityWebRequest(apiUrl + StringEnum.GetString(api), "POST");
+        using UnityWebRequest request = new UnityWebRequest(apiUrl + StringEnum.GetString(api), "POST");
         request.downloadHandler = new DownloadHandlerBuffer();
         request.SetRequestHeader("Content-Type", "application/json");
         request.SetRequestHeader("Authorization", "Bearer " + PlayerPrefs.GetString("AccessToken"));
@@ -136,14 +136,14 @@ public class NetworkManager : MonoBehaviour
                 onAuthProcess = true;
                 VerifyRefreshToken((err) =>
                     {
+                        onAuthProcess = false;
+
                         if(err != ServerErrorCode.None)
                         {
                             Debug.LogError("ERROR(AUTH): " + api + " error(" + err + "), params(" + ParamsForLog(api, parameters) + "), json(" + json + ")");
                             OnResponse(ServerErrorCode.ServerError, null);
                             return;
                         }
-
-                        onAuthProcess = false;
 
                         StartCoroutine(_Request(api, parameters, timeout, retry, OnResponse));
                     }

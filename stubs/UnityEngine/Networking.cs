@@ -26,7 +26,7 @@ namespace UnityEngine.Networking
 
     public class UnityWebRequestAsyncOperation : AsyncOperation { }
 
-    public class UnityWebRequest
+    public class UnityWebRequest : IDisposable
     {
         static readonly HttpClient client = new HttpClient { Timeout = Timeout.InfiniteTimeSpan };
         readonly Dictionary<string, string> headers = new Dictionary<string, string>();
@@ -41,6 +41,9 @@ namespace UnityEngine.Networking
         public long responseCode { get; private set; }
 
         public void SetRequestHeader(string name, string value) { headers[name] = value; }
+
+        // Holds nothing native here: the HTTP response is released in Send.
+        public void Dispose() { }
 
         public UnityWebRequestAsyncOperation SendWebRequest()
         {
