@@ -19,7 +19,7 @@ public class Ability
 
     public Ability(AbilityType type, string title, int openCondition, double costExponential, double baseEffect, double baseCost, bool isPercentage, string descFormat, string flavor)
     {
-        this.basic = type.GetHashCode() == 0;
+        this.basic = type == AbilityType.VirusDuty;
         this.type = type;
         this.title = title;
         var percentageText = isPercentage ? "{0}%" : "{0}";

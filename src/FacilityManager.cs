@@ -151,7 +151,7 @@ public class FacilityManager : MonoBehaviour
     public void PurchaseFacility(Facility facility, LevelupType levelupType = LevelupType.One)
     {
         int offsetQty = (int)Math.Pow(10, levelupType.GetHashCode());
-        double cost = (int)levelupType == 0 ? facility.cost : levelupType == LevelupType.Ten ? facility.cost10 : facility.cost100;
+        double cost = levelupType == LevelupType.One ? facility.cost : levelupType == LevelupType.Ten ? facility.cost10 : facility.cost100;
         if (fatirus.ownCalorie < cost)
         {
             return;

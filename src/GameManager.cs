@@ -186,7 +186,7 @@ public class GameManager : MonoBehaviour
             Math.Round(fatirus.ownCalorie, 0),
             Math.Round(fatirus.totalCaramel, 0),
             Math.Round(fatirus.ownCaramel, 0),
-            (double)fatirus.totalRebirthCount,
+            fatirus.totalRebirthCount,
             fatirus.level,
             fatirus.ownGarnet,
             Convert.ToDouble(fatirus.removeAdsPurchased),

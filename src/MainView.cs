@@ -51,16 +51,16 @@ public class MainView : MonoBehaviour
         conquerPanel.gameObject.SetActive(false);
         storePanel.gameObject.SetActive(false);
 
-        foreach (var type in Enum.GetValues(typeof(MainViewSubPanelType)))
+        foreach (MainViewSubPanelType type in Enum.GetValues(typeof(MainViewSubPanelType)))
         {
-            var icon = tabIconSwitches.Find(x => x.type == (MainViewSubPanelType)type);
+            var icon = tabIconSwitches.Find(x => x.type == type);
             if (icon == null)
             {
                 Debug.LogErrorFormat("Icon Switch for {0} is null.", type);
                 return;
             }
 
-            iconSwitch.Add((MainViewSubPanelType)type, icon);
+            iconSwitch.Add(type, icon);
         }
     }
 
