@@ -29,7 +29,7 @@ public class AbilityManager : MonoBehaviour
             baseCost: 17.3913,
             isPercentage: false,
             descFormat: "바이러스를 탭하여 칼로리를 생산한다.\n탭 당 칼로리 획득량: {0}\n\n10레벨마다 2배 증가, 100레벨마다 4배 증가, 200레벨마다 4배 증가",
-            flavor: "탭, 탭, 탭, 탭, 탭, 탭, 탭," + " " + "탭, 탭, 탭, 탭, 탭, 탭, 지금 이게 쉬워 보여?"
+            flavor: "탭, 탭, 탭, 탭, 탭, 탭, 탭, 탭, 탭, 탭, 탭, 탭, 탭, 지금 이게 쉬워 보여?"
             ));
         abilities.Add(AbilityType.CarbonNanoBurger,  new Ability(AbilityType.CarbonNanoBurger, "탄소나노융합버거",   10,     1.3,  10,     Math.Pow(10, 9),        true,   "시설 효율 {0}% 증가",                                          "나도 모르고 아무도 모르는 기술 이름을 붙였더니 모두가 좋은 줄 안다."           ));
         abilities.Add(AbilityType.Rebate,            new Ability(AbilityType.Rebate, "뒷거래",                   20,     1.35, 10,     Math.Pow(10, 12),       true,   "시설 구입비 {0}% 감소",                                      "아, 수익형 부동산 찾으시는구나?"                ));

@@ -66,8 +66,6 @@ public class FacilityUpgradeInfoPanel : MonoBehaviour
         root.alpha = 0f;
         body.anchoredPosition = new Vector2(0f, -body.rect.height);
 
-        this.upgrade = upgrade;
-
         icon.sprite = Resources.Load<Sprite>(string.Format("Icon/Facility/Upgrade/{0:D4}", upgrade.type.GetHashCode()));
         title.text = upgrade.title;
         description.text = string.Format(upgrade.descFormat, VirusMaker.Format(upgrade.effect, false, true));

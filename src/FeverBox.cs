@@ -352,11 +352,9 @@ public class FeverBox : MonoBehaviour
     private FeverType GetRandomFeverType()
     {
         float value = UnityEngine.Random.value;
-        var type = (value < 0.3f) ? FeverType.TapParty :
+        return (value < 0.3f) ? FeverType.TapParty :
                                 (value < 0.6f) ? FeverType.ChickenBuffet :
                                 (value < 0.85f) ? FeverType.DownContract :
                                 (value < 0.97f) ? FeverType.CaramelFarming : FeverType.HeavenlyTaste;
-
-        return type;
     }
 }

@@ -58,8 +58,7 @@ public class NewsFeed : MonoBehaviour
         generalNewsList.Add("[속보] 스파르타 체육관 회원들, \"우리는 외계인과 접촉했고, 싸워 이겼다.\"");
         generalNewsList.Add("[속보] 외계인과 더불어 살아가고픈 사람들의 모임, \"모 체육관 회원들의 폭력성이 우주 전쟁을 부를 수 있다.\" 강력한 경고");
 
-        int newsIndex = UnityEngine.Random.Range(0, generalNewsList.Count);
-        currentNewsIndex = newsIndex;
+        currentNewsIndex = UnityEngine.Random.Range(0, generalNewsList.Count);
         nextNews.text = generalNewsList[currentNewsIndex];
         if(newsPlayer != null)
             StopCoroutine(newsPlayer);
