@@ -19,7 +19,7 @@ public class Research
     public int order;
     public double cost;
 
-    public Research(ResearchType type, EffectType effectType, string title, double effect, double nextEffect, int maxLevel, bool isPercentage, string descFormat, string helper)
+    public Research(ResearchType type, EffectType effectType, string title, double baseEffect, double effectExponential, int maxLevel, bool isPercentage, string descFormat, string flavor)
     {
         this.type = type;
         this.effectType = effectType;
@@ -27,11 +27,11 @@ public class Research
 
         string format = isPercentage ? "{0}%" : "{0}";
         this.descFormat = descFormat.Replace(format, "<color=#47FFCAFF>" + format + "</color>");
-        this.flavor = helper;
+        this.flavor = flavor;
         this.isPercentage = isPercentage;
         this.maxLevel = maxLevel;
-        this.effectExponential = nextEffect;
-        this.baseEffect = effect;
+        this.effectExponential = effectExponential;
+        this.baseEffect = baseEffect;
         this.baseCost = 1;
 
         order = -1;
