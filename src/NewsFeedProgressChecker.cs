@@ -14,11 +14,11 @@ public class NewsFeedProgressChecker : MonoBehaviour
         public string message;
         public bool general;
 
-        public ProgressNews(double o, string m, bool g = true)
+        public ProgressNews(double ownCalorie, string message, bool general = true)
         {
-            ownCalorie = o;
-            message = m;
-            general = g;
+            this.ownCalorie = ownCalorie;
+            this.message = message;
+            this.general = general;
         }
     }
     private List<ProgressNews> progressNewsList = new List<ProgressNews>();

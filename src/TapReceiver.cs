@@ -70,8 +70,8 @@ public class TapReceiver : MonoBehaviour, IPointerDownHandler
     /// <param name="tapPerSecond">초당 탭 수</param>
     public Coroutine StartVirtualTap(float tapPerSecond)
     {
-        float tapPerMinute = tapPerSecond * 1.05f; // 탭하는 시간보다 숫자가 오르는 시간을 1.05f 배정도 느리게 잡아야 정확하게 측정됨
-        return StartCoroutine(DoVirtualTap(1 / tapPerMinute));
+        float correctedTapPerSecond = tapPerSecond * 1.05f; // 탭하는 시간보다 숫자가 오르는 시간을 1.05f 배정도 느리게 잡아야 정확하게 측정됨
+        return StartCoroutine(DoVirtualTap(1 / correctedTapPerSecond));
     }
     
     /// <summary>

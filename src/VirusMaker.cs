@@ -15,34 +15,34 @@ public class VirusMaker
     /// <summary>
     /// 숫자를 단위에 기반한 문자로 바꿉니다.
     /// </summary>
-    /// <param name="d">값</param>
+    /// <param name="value">값</param>
     /// <param name="showUnitlessDecimal">단위가 없는 숫자에서 소수점을 표시할지 여부</param>
     /// <param name="beautify">단위가 있는 숫자에서 소수점을 표시할지 여부</param>
     /// <returns></returns>
-    public static string Format(double d, bool showUnitlessDecimal = false, bool beautify = true)
+    public static string Format(double value, bool showUnitlessDecimal = false, bool beautify = true)
     {
-        int i1 = -1;
-        int i2 = 0;
-        var d2 = 1000d;
+        int unitIndex = -1;
+        int prefixIndex = 0;
+        var nextUnit = 1000d;
 
-        // Each pass moves up one power of 1000. For 1500 the loop stops with i1 = 0 and d2 = 1e6,
-        // so d is divided by 1000 and prints "1.5a"; 2e6 prints "2b". Past 26 units a second
-        // letter is put in front, so i1 = 26 gives "aa".
-        while(d >= d2)
+        // Each pass moves up one power of 1000. For 1500 the loop stops with unitIndex = 0 and
+        // nextUnit = 1e6, so value is divided by 1000 and prints "1.5a"; 2e6 prints "2b". Past 26
+        // units a second letter is put in front, so unitIndex = 26 gives "aa".
+        while(value >= nextUnit)
         {
-            d2 *= 1000d;
-            i1++;
+            nextUnit *= 1000d;
+            unitIndex++;
         }
 
-        if(i1 < 0)
-            return string.Format(showUnitlessDecimal == true ? "{0:0.###}" : "{0:0}", d);
+        if(unitIndex < 0)
+            return string.Format(showUnitlessDecimal == true ? "{0:0.###}" : "{0:0}", value);
 
-        d /= d2 * 0.001d;
+        value /= nextUnit * 0.001d;
 
-        i2 = i1 / 26 - 1;
-        i1 %= 26;
+        prefixIndex = unitIndex / 26 - 1;
+        unitIndex %= 26;
 
-        return string.Format(beautify == true ? "{0:0.###}{1}{2}" : "{0:0}{1}{2}", d, i2 < 0 ? string.Empty : string.Empty + Convert.ToChar(97 + i2), Convert.ToChar(97 + i1));
+        return string.Format(beautify == true ? "{0:0.###}{1}{2}" : "{0:0}{1}{2}", value, prefixIndex < 0 ? string.Empty : string.Empty + Convert.ToChar(97 + prefixIndex), Convert.ToChar(97 + unitIndex));
     }
 
     /// <summary>
